@@ -17,7 +17,7 @@ namespace QUAVENOR
         {
             this.oParent = (FrmGKCardScan)oPA;
             this.sLogFile = "QUAVENORTime" + DateTime.Now.ToString("yyyyMMdd") + ".log";
-            sLogFilePath = sLogPath + "\\" + sLogFile;
+            sLogFilePath = Path.Combine(sLogPath, sLogFile);
             if (!Directory.Exists(sLogPath))
             {
                 Directory.CreateDirectory(sLogPath);
@@ -37,8 +37,8 @@ namespace QUAVENOR
 
         private void CheckLogLile()
         {
-            this.sLogFile = "QUAVENORTacho" + DateTime.Now.ToString("yyyyMMdd") + ".log";
-            sLogFilePath = sLogPath + "\\" + sLogFile;
+            this.sLogFile = "QUAVENORTime" + DateTime.Now.ToString("yyyyMMdd") + ".log";
+            sLogFilePath = Path.Combine(sLogPath, sLogFile);
             if (!File.Exists(sLogFilePath))
             {
                 File.Create(sLogFilePath).Dispose();
