@@ -81,8 +81,9 @@ namespace QUAVENOR
         private void timer1_Tick(object sender, EventArgs e)
         {
             DataRow oRow = DT_CardReaders.Rows[0];
+            string sName = oRow["Name"].ToString();
             string sAtr = "";
-            oReader.GKGetATRbyName(oRow["Name"].ToString(), ref sAtr);
+            oReader.GKGetATRbyName(sName, ref sAtr);
             oRow["ATR"] = sAtr;
             if (sAtr == oRow["LastATR"].ToString())
                 return;
@@ -95,7 +96,7 @@ namespace QUAVENOR
                 oFTDI.WriteFTDI(0);
                 return;
             }
-            ReadCard(oRow["Name"].ToString());
+            ReadCard(sName);
         }
 
 
