@@ -129,7 +129,8 @@ namespace QUAVENOR
 
             // messages and errors of the card library
             string sText = "";
-            for (int i = 0; i < oReader.GKGetMessageCounter(); i++)
+            int iMessages = oReader.GKGetMessageCounter();
+            for (int i = 0; i < iMessages; i++)
             {
                 oReader.GKGetMessageData(i, ref sText);
                 ShowInfo(sText);

@@ -149,9 +149,10 @@ int GetCardData(int nIndex, char **hData, int *nSize)
     *hData = NULL;
     *nSize = 0;
     if (nIndex < 0 || nIndex >= GetCardCounter()) return -1;
-    *nSize = (int)(lCardSize - (long)nIndex * BLOCK_SIZE < BLOCK_SIZE ? lCardSize - (long)nIndex * BLOCK_SIZE : BLOCK_SIZE);
+    long lStart = (long)nIndex * BLOCK_SIZE;
+    *nSize = (int)(lCardSize - lStart < BLOCK_SIZE ? lCardSize - lStart : BLOCK_SIZE);
     *hData = malloc(*nSize);
-    memcpy(*hData, pCardData + (long)nIndex * BLOCK_SIZE, *nSize);
+    memcpy(*hData, pCardData + lStart, *nSize);
     return 0;
 }
 
