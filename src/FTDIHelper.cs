@@ -289,8 +289,8 @@ namespace QUAVENOR
                         break;
                     case 9:
                         // Sign 9: blue below, red above
-                        SendByte[0] = (byte)bPFU_Blue;
-                        SendByte[1] = (byte)bPFO_Rot;
+                        SendByte[0] = (byte)(bPFU_Blue + bPFO_Rot);
+                        SendByte[1] = 0x00;
                         break;
 
                     default:

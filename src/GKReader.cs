@@ -396,6 +396,7 @@ namespace QUAVENOR
             Marshal.FreeHGlobal(zReadersOut);
 
             string[] sTemp = sReadersOut.Split('|');
+            if (sTemp.Length < 4) return -1;
             sDDDPath = sTemp[1];
             sDLCPath = sTemp[0];
             sDDDFile = sTemp[3];

@@ -36,6 +36,8 @@ namespace QUAVENOR.Tests
             Assert.False(File.Exists(sDevice));
             Assert.Equal(1, oFTDI.WriteFTDI(2));
             Assert.Equal(new byte[] { 0x66 }, File.ReadAllBytes(sDevice));   // yellow = red + green
+            Assert.Equal(1, oFTDI.WriteFTDI(9));
+            Assert.Equal(new byte[] { 0x21 }, File.ReadAllBytes(sDevice));   // blue below, red above
             oFTDI.CloseMyDev();
             Environment.SetEnvironmentVariable("FTD2XX_DEVICE", null);
         }
