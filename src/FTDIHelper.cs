@@ -30,7 +30,7 @@ namespace QUAVENOR
         // FTDI-Elemente
         FTD2XX_NET.FTDI.FT_STATUS FTDIStatus = FTD2XX_NET.FTDI.FT_STATUS.FT_OK;
         uint FTDIDeviceCount = 0;
-        FTD2XX_NET.FTDI MyDTDI = null;
+        FTD2XX_NET.FTDI MyFTDI = null;
         FTD2XX_NET.FTDI.FT_DEVICE_INFO_NODE[] FT_NodeList = new FTD2XX_NET.FTDI.FT_DEVICE_INFO_NODE[20];
         public string sFTComName = "";
         /// <summary>
@@ -41,7 +41,7 @@ namespace QUAVENOR
         {
             sAppPath = sApp_Path;
 
-            MyDTDI = new FTD2XX_NET.FTDI();
+            MyFTDI = new FTD2XX_NET.FTDI();
             MakeMixColor();
         }
 
@@ -52,9 +52,9 @@ namespace QUAVENOR
         ~FTDIHelper()
         {
             // closing FTDI Device
-            if (MyDTDI != null && MyDTDI.IsOpen)
+            if (MyFTDI != null && MyFTDI.IsOpen)
             {
-                FTDIStatus = MyDTDI.Close();
+                FTDIStatus = MyFTDI.Close();
                 sFTComName = "";
             }
         }
@@ -92,7 +92,7 @@ namespace QUAVENOR
             int M_RetCode = 0;
 
             // closing FTDI Device
-            FTDIStatus = MyDTDI.Close();
+            FTDIStatus = MyFTDI.Close();
             sFTComName = "";
 
             bFTDIOK = false;
@@ -117,14 +117,14 @@ namespace QUAVENOR
             {
 
                 // check the FTDI-Dll
-                if (MyDTDI == null)
+                if (MyFTDI == null)
                 {
                     iRetCode = -1;
                     sFTMessage = "FTDI-Dll not load";
                     break;
                 }
 
-                myStatus = MyDTDI.GetNumberOfDevices(ref lDevCount);
+                myStatus = MyFTDI.GetNumberOfDevices(ref lDevCount);
                 if (myStatus != FTD2XX_NET.FTDI.FT_STATUS.FT_OK || lDevCount == 0)
                 {
                     iRetCode = -2;
@@ -133,16 +133,16 @@ namespace QUAVENOR
                 }
 
                 // get List of Devices
-                FTDIStatus = MyDTDI.GetDeviceList(FT_NodeList);
+                FTDIStatus = MyFTDI.GetDeviceList(FT_NodeList);
                 if (FTDIStatus != FTD2XX_NET.FTDI.FT_STATUS.FT_OK || FT_NodeList.Length == 0) { iRetCode = -4; sFTMessage = "No Device found"; break; }
 
                 // list the Listing
-                string sSerialno = "";
+                string sDescription = "";
 
                 for (int i = 0; i < Math.Min((int)FTDIDeviceCount, FT_NodeList.Length); i++)
                 {
-                    sSerialno = FT_NodeList[i].Description.ToString();
-                    if (FT_NodeList[i].Type.ToString() == "FT_DEVICE_X_SERIES" && sSerialno == "FT240X USB FIFO")
+                    sDescription = FT_NodeList[i].Description.ToString();
+                    if (FT_NodeList[i].Type.ToString() == "FT_DEVICE_X_SERIES" && sDescription == "FT240X USB FIFO")
                     {
                         // is the right FTDI Device (QUAVENOR Null-Modem)
                         lDevCount++;
@@ -175,7 +175,7 @@ namespace QUAVENOR
             {
 
                 // check the FTDI-Dll
-                if (MyDTDI == null)
+                if (MyFTDI == null)
                 {
                     iRetCode = -1;
                     sFTMessage = "FTDI-Dll not load";
@@ -183,7 +183,7 @@ namespace QUAVENOR
                 }
 
                 // get Number of Device
-                FTDIStatus = MyDTDI.GetNumberOfDevices(ref FTDIDeviceCount);
+                FTDIStatus = MyFTDI.GetNumberOfDevices(ref FTDIDeviceCount);
                 if (FTDIStatus != FTD2XX_NET.FTDI.FT_STATUS.FT_OK || FTDIDeviceCount == 0)
                 {
                     iRetCode = -2;
@@ -192,32 +192,32 @@ namespace QUAVENOR
                 }
 
                 // get List of Devices
-                FTDIStatus = MyDTDI.GetDeviceList(FT_NodeList);
+                FTDIStatus = MyFTDI.GetDeviceList(FT_NodeList);
                 if (FTDIStatus != FTD2XX_NET.FTDI.FT_STATUS.FT_OK || FT_NodeList.Length == 0) { iRetCode = -4; sFTMessage = "No Device found"; break; }
 
                 // find correct device
                 iFirstFoundIndex = -1;
-                string sSerialnumber = "";
+                string sDescription = "";
 
                 for (int i = 0; i < Math.Min((int)FTDIDeviceCount, FT_NodeList.Length); i++)
                 {
                     sMyType = FT_NodeList[i].Type.ToString();
-                    sSerialnumber = FT_NodeList[i].Description.ToString();
-                    if (FT_NodeList[i].Type.ToString() == "FT_DEVICE_X_SERIES" && sSerialnumber == "FT240X USB FIFO")
+                    sDescription = FT_NodeList[i].Description.ToString();
+                    if (FT_NodeList[i].Type.ToString() == "FT_DEVICE_X_SERIES" && sDescription == "FT240X USB FIFO")
                     {
                         iFirstFoundIndex = i;
                         break;
                     }
                 }
                 if (iFirstFoundIndex == -1) { iRetCode = -5; sFTMessage = "No pass Device found"; break; }
-                FTDIStatus = MyDTDI.OpenByIndex((uint)iFirstFoundIndex);
+                FTDIStatus = MyFTDI.OpenByIndex((uint)iFirstFoundIndex);
                 if ((UInt32)FTDIStatus != 0) { break; }
 
-                FTDIStatus = MyDTDI.SetBitMode(0xff, 0x01);
+                FTDIStatus = MyFTDI.SetBitMode(0xff, 0x01);
                 if ((UInt32)FTDIStatus != 0) { break; }
 
                 // Open Com port
-                FTDIStatus = MyDTDI.GetCOMPort(out sFTComName);
+                FTDIStatus = MyFTDI.GetCOMPort(out sFTComName);
                 if ((UInt32)FTDIStatus != 0) break;
                 bFTDIOK = true;
                 sFTMessage = "Device is open";
@@ -247,8 +247,8 @@ namespace QUAVENOR
                 if (iLastSignal == iSigNr) { break; }
                 if (iSigNr <0 || iSigNr > 10) { break; }
 
-                if (MyDTDI == null) break;
-                if (MyDTDI.IsOpen == false) break;
+                if (MyFTDI == null) break;
+                if (MyFTDI.IsOpen == false) break;
 
                 switch (iSigNr)
                 {
@@ -299,7 +299,7 @@ namespace QUAVENOR
                         break;
                 }
                 iLastSignal = iSigNr;
-                MyDTDI.Write(SendByte, 1, ref lWritten);
+                MyFTDI.Write(SendByte, 1, ref lWritten);
                 iRetCode = (int)lWritten;
                 break;
             }
