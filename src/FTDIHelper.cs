@@ -141,8 +141,8 @@ namespace QUAVENOR
 
                 for (int i = 0; i < Math.Min((int)FTDIDeviceCount, FT_NodeList.Length); i++)
                 {
-                    sDescription = FT_NodeList[i].Description.ToString();
-                    if (FT_NodeList[i].Type.ToString() == "FT_DEVICE_X_SERIES" && sDescription == "FT240X USB FIFO")
+                    sDescription = FT_NodeList[i].Description;
+                    if (FT_NodeList[i].Type == FTD2XX_NET.FTDI.FT_DEVICE.FT_DEVICE_X_SERIES && sDescription == "FT240X USB FIFO")
                     {
                         // is the right FTDI Device (QUAVENOR Null-Modem)
                         lDevCount++;
@@ -169,7 +169,6 @@ namespace QUAVENOR
             sFTComName = "NoCom";
             int iRetCode = 0;
             bFTDIOK = false;
-            string sMyType = "";
 
             while (true)  // try-break loop
             {
@@ -201,9 +200,8 @@ namespace QUAVENOR
 
                 for (int i = 0; i < Math.Min((int)FTDIDeviceCount, FT_NodeList.Length); i++)
                 {
-                    sMyType = FT_NodeList[i].Type.ToString();
-                    sDescription = FT_NodeList[i].Description.ToString();
-                    if (FT_NodeList[i].Type.ToString() == "FT_DEVICE_X_SERIES" && sDescription == "FT240X USB FIFO")
+                    sDescription = FT_NodeList[i].Description;
+                    if (FT_NodeList[i].Type == FTD2XX_NET.FTDI.FT_DEVICE.FT_DEVICE_X_SERIES && sDescription == "FT240X USB FIFO")
                     {
                         iFirstFoundIndex = i;
                         break;
@@ -211,14 +209,14 @@ namespace QUAVENOR
                 }
                 if (iFirstFoundIndex == -1) { iRetCode = -5; sFTMessage = "No pass Device found"; break; }
                 FTDIStatus = MyFTDI.OpenByIndex((uint)iFirstFoundIndex);
-                if ((UInt32)FTDIStatus != 0) { break; }
+                if (FTDIStatus != FTD2XX_NET.FTDI.FT_STATUS.FT_OK) { break; }
 
                 FTDIStatus = MyFTDI.SetBitMode(0xff, 0x01);
-                if ((UInt32)FTDIStatus != 0) { break; }
+                if (FTDIStatus != FTD2XX_NET.FTDI.FT_STATUS.FT_OK) { break; }
 
                 // Open Com port
                 FTDIStatus = MyFTDI.GetCOMPort(out sFTComName);
-                if ((UInt32)FTDIStatus != 0) break;
+                if (FTDIStatus != FTD2XX_NET.FTDI.FT_STATUS.FT_OK) break;
                 bFTDIOK = true;
                 sFTMessage = "Device is open";
                 iRetCode = 1;
