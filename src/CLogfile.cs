@@ -35,7 +35,7 @@ namespace QUAVENOR
         }
 
 
-        private void CheckLogLile()
+        private void CheckLogFile()
         {
             this.sLogFile = "QUAVENORTime" + DateTime.Now.ToString("yyyyMMdd") + ".log";
             sLogFilePath = Path.Combine(sLogPath, sLogFile);
@@ -56,7 +56,7 @@ namespace QUAVENOR
             TimeSpan datDelete = new TimeSpan();
             for (int i = 0; i < DNames.Length; i++)
             {
-                sLine = DNames[i].ToString();
+                sLine = DNames[i];
                 bLog = false;
                 if ((sLine.IndexOf("QUAVENORTime") > 0) && (sLine.IndexOf(".log") > 0))
                     bLog = true;
@@ -86,7 +86,7 @@ namespace QUAVENOR
 
         public void LogfileWrite(int iLogType, string sMeldung)
         {
-            CheckLogLile();
+            CheckLogFile();
             string sMessage = "";
             sMessage = DateTime.Now.ToString("yyyyMMddHHmmss");
             sMessage = "\r\n" + sMessage + ": " + sMeldung;
