@@ -107,7 +107,7 @@ namespace QUAVENOR
 
                     try
                     {
-                        oNewRow["Name"] = sTemp[i].ToString();
+                        oNewRow["Name"] = sTemp[i];
                         oNewRow["ATR"] = "";
                         oNewRow["LastATR"] = "";
                         oNewRow["Work"] = 0;
@@ -179,7 +179,7 @@ namespace QUAVENOR
         public int GKGetMessageData(int nIndex, ref string sMessage)
         {
             int iRetCode = 0;
-            IntPtr zZielFilePath = IntPtr.Zero;
+            IntPtr zMessage = IntPtr.Zero;
             string sLiveMessage = "";
             int iSize = 0;
             sMessage = "";
@@ -188,18 +188,18 @@ namespace QUAVENOR
             {
                 try
                 {
-                    iRetCode = IFGetMessageData(nIndex, out zZielFilePath, out iSize);
+                    iRetCode = IFGetMessageData(nIndex, out zMessage, out iSize);
                 }
                 catch { break; }
                 if (iRetCode < 0) { break; }
                 if (iSize == 0) { break; }
-                sLiveMessage = Marshal.PtrToStringAnsi(zZielFilePath);
+                sLiveMessage = Marshal.PtrToStringAnsi(zMessage);
                 if (sLiveMessage.Length > iSize) sMessage = sLiveMessage.Substring(0, iSize);
                 else sMessage = sLiveMessage;
                 break;
             }
 
-            if (zZielFilePath != IntPtr.Zero) Marshal.FreeHGlobal(zZielFilePath);
+            if (zMessage != IntPtr.Zero) Marshal.FreeHGlobal(zMessage);
 
             return iRetCode;
         }
@@ -222,7 +222,7 @@ namespace QUAVENOR
         public int GKGetErrorData(int nIndex, ref string sMessage)
         {
             int iRetCode = 0;
-            IntPtr zZielFilePath = IntPtr.Zero;
+            IntPtr zMessage = IntPtr.Zero;
             int iSize = 0;
             string sLiveMessage = "";
             sMessage = "";
@@ -231,17 +231,17 @@ namespace QUAVENOR
             {
                 try
                 {
-                    iRetCode = IFGetErrorData(nIndex, out zZielFilePath, out iSize);
+                    iRetCode = IFGetErrorData(nIndex, out zMessage, out iSize);
                 }
                 catch { break; }
                 if (iRetCode < 0) { break; }
                 if (iSize == 0) { break; }
-                sLiveMessage = Marshal.PtrToStringAnsi(zZielFilePath);
+                sLiveMessage = Marshal.PtrToStringAnsi(zMessage);
                 if (sLiveMessage.Length > iSize) sMessage = sLiveMessage.Substring(0, iSize);
                 else sMessage = sLiveMessage;
                 break;
             }
-            if (zZielFilePath != IntPtr.Zero) Marshal.FreeHGlobal(zZielFilePath);
+            if (zMessage != IntPtr.Zero) Marshal.FreeHGlobal(zMessage);
 
             return iRetCode;
         }
@@ -261,20 +261,20 @@ namespace QUAVENOR
         }
 
 
-        public int GKGetCardData(int nIndex, ref byte[] sMessage, ref int nSize)
+        public int GKGetCardData(int nIndex, ref byte[] bCardData, ref int nSize)
         {
             int iRetCode = 0;
-            IntPtr zName = IntPtr.Zero;
+            IntPtr zCardData = IntPtr.Zero;
             while (true)
             {
-                iRetCode = IFGetCardData(nIndex, out zName, out nSize);
+                iRetCode = IFGetCardData(nIndex, out zCardData, out nSize);
                 if (iRetCode != 0) { break; }
-                sMessage = new byte[nSize];
-                Marshal.Copy(zName, sMessage, 0, nSize);
+                bCardData = new byte[nSize];
+                Marshal.Copy(zCardData, bCardData, 0, nSize);
                 break;
             }
 
-            if (zName != IntPtr.Zero) Marshal.FreeHGlobal(zName);
+            if (zCardData != IntPtr.Zero) Marshal.FreeHGlobal(zCardData);
 
             return iRetCode;
         }
@@ -283,11 +283,11 @@ namespace QUAVENOR
         public int GKReadCard(string sReaderName)
         {
             int iRetCode = 0;
-            IntPtr zZielFilePath = IntPtr.Zero;
-            zZielFilePath = Marshal.StringToHGlobalAnsi(sReaderName);
-            iRetCode = IFReadCard(zZielFilePath);
+            IntPtr zReaderName = IntPtr.Zero;
+            zReaderName = Marshal.StringToHGlobalAnsi(sReaderName);
+            iRetCode = IFReadCard(zReaderName);
 
-            if (zZielFilePath != IntPtr.Zero) Marshal.FreeHGlobal(zZielFilePath);
+            if (zReaderName != IntPtr.Zero) Marshal.FreeHGlobal(zReaderName);
 
             return iRetCode;
         }
@@ -296,11 +296,11 @@ namespace QUAVENOR
         public int GKReadMaster(string sReaderName)
         {
             int iRetCode = 0;
-            IntPtr zZielFilePath = IntPtr.Zero;
-            zZielFilePath = Marshal.StringToHGlobalAnsi(sReaderName);
-            iRetCode = IFReadMaster(zZielFilePath);
+            IntPtr zReaderName = IntPtr.Zero;
+            zReaderName = Marshal.StringToHGlobalAnsi(sReaderName);
+            iRetCode = IFReadMaster(zReaderName);
 
-            if (zZielFilePath != IntPtr.Zero) Marshal.FreeHGlobal(zZielFilePath);
+            if (zReaderName != IntPtr.Zero) Marshal.FreeHGlobal(zReaderName);
 
             return iRetCode;
         }
@@ -309,11 +309,11 @@ namespace QUAVENOR
         public int GKReadCard_G1(string sReaderName)
         {
             int iRetCode = 0;
-            IntPtr zZielFilePath = IntPtr.Zero;
-            zZielFilePath = Marshal.StringToHGlobalAnsi(sReaderName);
-            iRetCode = IFReadCard_G1(zZielFilePath);
+            IntPtr zReaderName = IntPtr.Zero;
+            zReaderName = Marshal.StringToHGlobalAnsi(sReaderName);
+            iRetCode = IFReadCard_G1(zReaderName);
 
-            if (zZielFilePath != IntPtr.Zero) Marshal.FreeHGlobal(zZielFilePath);
+            if (zReaderName != IntPtr.Zero) Marshal.FreeHGlobal(zReaderName);
 
             return iRetCode;
         }
@@ -322,11 +322,11 @@ namespace QUAVENOR
         public int GKReadCard_G2(string sReaderName)
         {
             int iRetCode = 0;
-            IntPtr zZielFilePath = IntPtr.Zero;
-            zZielFilePath = Marshal.StringToHGlobalAnsi(sReaderName);
-            iRetCode = IFReadCard_G2(zZielFilePath);
+            IntPtr zReaderName = IntPtr.Zero;
+            zReaderName = Marshal.StringToHGlobalAnsi(sReaderName);
+            iRetCode = IFReadCard_G2(zReaderName);
 
-            if (zZielFilePath != IntPtr.Zero) Marshal.FreeHGlobal(zZielFilePath);
+            if (zReaderName != IntPtr.Zero) Marshal.FreeHGlobal(zReaderName);
 
             return iRetCode;
         }
@@ -339,17 +339,17 @@ namespace QUAVENOR
             NName = "";
             sVer = "";
 
-            string sReadersOut = "";
-            IntPtr zReadersOut;
+            string sCardInfo = "";
+            IntPtr zCardInfo;
 
-            iRetCode = IFGetCardInfo(out zReadersOut);
-            sReadersOut = Marshal.PtrToStringAnsi(zReadersOut);
+            iRetCode = IFGetCardInfo(out zCardInfo);
+            sCardInfo = Marshal.PtrToStringAnsi(zCardInfo);
 
             // Speicher wieder freigeben
 
-            Marshal.FreeHGlobal(zReadersOut);
+            Marshal.FreeHGlobal(zCardInfo);
 
-            string[] sTemp = sReadersOut.Split('|');
+            string[] sTemp = sCardInfo.Split('|');
             if (sTemp.Length >= 1) NName = sTemp[0];
             if (sTemp.Length >= 2) FName = sTemp[1];
             if (sTemp.Length >= 3) sVer = sTemp[2];
@@ -361,16 +361,16 @@ namespace QUAVENOR
         public int GKMakeDDD(int iSaveType, string sDLCPath, ref string sMeld)
         {
             int iRetCode = 0;
-            IntPtr zPath1 = IntPtr.Zero;
-            IntPtr zPath3 = IntPtr.Zero;
+            IntPtr zDLCPath = IntPtr.Zero;
+            IntPtr zMessage = IntPtr.Zero;
             sMeld = "";
 
 
-            zPath1 = Marshal.StringToHGlobalAnsi(sDLCPath);
-            iRetCode = IFMakeDDD(iSaveType, zPath1, out zPath3);
-            sMeld = Marshal.PtrToStringAnsi(zPath3);
-            if (zPath1 != IntPtr.Zero) Marshal.FreeHGlobal(zPath1);
-            if (zPath3 != IntPtr.Zero) Marshal.FreeHGlobal(zPath3);
+            zDLCPath = Marshal.StringToHGlobalAnsi(sDLCPath);
+            iRetCode = IFMakeDDD(iSaveType, zDLCPath, out zMessage);
+            sMeld = Marshal.PtrToStringAnsi(zMessage);
+            if (zDLCPath != IntPtr.Zero) Marshal.FreeHGlobal(zDLCPath);
+            if (zMessage != IntPtr.Zero) Marshal.FreeHGlobal(zMessage);
 
             return iRetCode;
         }
@@ -385,17 +385,17 @@ namespace QUAVENOR
             sDDDFile = "";
             sDLCFile = "";
 
-            string sReadersOut = "";
-            IntPtr zReadersOut;
+            string sFileInfo = "";
+            IntPtr zFileInfo;
 
-            iRetCode = IFGetFileInfo(out zReadersOut);
-            sReadersOut = Marshal.PtrToStringAnsi(zReadersOut);
+            iRetCode = IFGetFileInfo(out zFileInfo);
+            sFileInfo = Marshal.PtrToStringAnsi(zFileInfo);
 
             // Speicher wieder freigeben
 
-            Marshal.FreeHGlobal(zReadersOut);
+            Marshal.FreeHGlobal(zFileInfo);
 
-            string[] sTemp = sReadersOut.Split('|');
+            string[] sTemp = sFileInfo.Split('|');
             if (sTemp.Length < 4) return -1;
             sDDDPath = sTemp[1];
             sDLCPath = sTemp[0];
@@ -409,10 +409,10 @@ namespace QUAVENOR
         public int GKSetQUAVENOR(string sInfo)
         {
             int iRetCode = -1;
-            IntPtr zInstance = IntPtr.Zero;
-            zInstance = Marshal.StringToHGlobalAnsi(sInfo);
-            iRetCode = IFSetQUAVENOR(zInstance);
-            Marshal.FreeHGlobal(zInstance);
+            IntPtr zInfo = IntPtr.Zero;
+            zInfo = Marshal.StringToHGlobalAnsi(sInfo);
+            iRetCode = IFSetQUAVENOR(zInfo);
+            Marshal.FreeHGlobal(zInfo);
             return iRetCode;
         }
 
