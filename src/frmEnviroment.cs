@@ -26,7 +26,6 @@ namespace QUAVENOR
 
         private void frmEnviroment_Shown(object sender, EventArgs e)
         {
-            String sText = this.Text;
             this.Text = "QUAVENOR-TachoStationMini [" + sVersion + "]";
             this.Location = this.viewPoint;
             String sMessage = "";
